@@ -101,6 +101,8 @@ namespace AlviVan
 
             ButtonSideBar.Visibility = Visibility.Hidden;
             ButtonReady.Visibility = Visibility.Hidden;
+            ButtonSideBar.Margin = UI.BUTTON_SIDEBAR_MARGIN_HIDDEN;
+            SideBar.Margin = UI.SIDEBAR_MARGIN_HIDDEN;
 
             PageWelcome.ToBot.Click += ToBot_Click;
             PageWelcome.ToSettings.Click += ToSettings_Click;
@@ -349,9 +351,13 @@ namespace AlviVan
             var da1 = new DoubleAnimation(-330, at);
             (MainLabel.FindName("MainLabelText") as TranslateTransform).BeginAnimation(TranslateTransform.YProperty, da1);
 
-            // The VPN page is shown only after the 0.5 s slide finishes.
+            // The next page is shown only after the 0.5 s slide finishes: the welcome page while
+            // no key is installed, else the VPN page.
             await Task.Delay(animation);
-            await SwitchState(AppState.Vpn);
+            if (Settings.SetupRequired)
+                MainFrame.Content = PageWelcome;
+            else
+                await SwitchState(AppState.Vpn);
         }
 
         private void ToVpn()

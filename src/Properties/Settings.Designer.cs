@@ -12,5 +12,52 @@ namespace AlviVan.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string Message {
+            get {
+                return ((string)(this["Message"]));
+            }
+            set {
+                this["Message"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string Token {
+            get {
+                return ((string)(this["Token"]));
+            }
+            set {
+                this["Token"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public global::System.Collections.Generic.List<global::AlviVan.Services.Models.VpnServer> VpnServers {
+            get {
+                return ((global::System.Collections.Generic.List<global::AlviVan.Services.Models.VpnServer>)(this["VpnServers"]));
+            }
+            set {
+                this["VpnServers"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost:8080/")]
+        public string Backend {
+            get {
+                return ((string)(this["Backend"]));
+            }
+            set {
+                this["Backend"] = value;
+            }
+        }
     }
 }

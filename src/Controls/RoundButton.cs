@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace AlviVan.Controls
+{
+    public class RoundButton : Button
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace AlviVan.Pages
+{
+    public partial class PageWelcome : Page
+    {
+        public PageWelcome()
+        {
+            InitializeComponent();
+        }
+    }
+}

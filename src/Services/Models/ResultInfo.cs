@@ -1,0 +1,9 @@
+namespace AlviVan.Services.Models
+{
+    public class ResultInfo
+    {
+        public ResponseType ResponseType { get; set; }
+
+        public string Message { get; set; }
+    }
+}
