@@ -202,7 +202,18 @@ namespace AlviVan
             // Connect.
             if (Tunnel.Status())
             {
-                await Tunnel.Restart();
+                try
+                {
+                    await Tunnel.Restart();
+                }
+                catch (Exception ex)
+                {
+                    ShowError(ex.Message);
+                }
+                finally
+                {
+                    PageVPN.ButtonVpn.IsChecked = Tunnel.Status();
+                }
             }
         }
         #endregion
@@ -595,7 +606,14 @@ namespace AlviVan
             // A running tunnel is stopped before the window closes.
             if (Tunnel.Status())
             {
-                await Tunnel.Stop();
+                try
+                {
+                    await Tunnel.Stop();
+                }
+                catch (Exception ex)
+                {
+                    ShowError(ex.Message);
+                }
             }
 
             // Set to null so later handlers treat the icon as gone.
