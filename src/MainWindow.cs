@@ -146,7 +146,7 @@ namespace AlviVan
                     var qs = Settings.VpnServers.Select(x => x.ID);
                     // Joins all server IDs with dashes, e.g. IDs 3 and 7 give "?start=mbapp_3-7".
                     // With no servers the query is just "?start=mbapp_".
-                    await Process.StartAsync(new Uri(Constants.Fntg, $"?start=mbapp_" + String.Join("-", qs)));
+                    await Process.StartAsync(new Uri(Constants.Fntg, "?start=mbapp_" + String.Join("-", qs)));
                 }
                 return;
             }
@@ -240,7 +240,7 @@ namespace AlviVan
             }
 
             var qs = Settings.VpnServers.Select(x => x.ID);
-            await Process.StartAsync(new Uri(Constants.Fntg, $"?start=mbapp_" + String.Join("-", qs)));
+            await Process.StartAsync(new Uri(Constants.Fntg, "?start=mbapp_" + String.Join("-", qs)));
         }
 
         private void InstallKey_Click(object sender, RoutedEventArgs e)
@@ -438,7 +438,7 @@ namespace AlviVan
             // The resource key is "msg" plus the enum name, e.g. Unauthorized reads
             // "msgUnauthorized". OK goes to the status label, RetryLater shows nothing, and every
             // other handled value opens an error box.
-            var key = $"msg{response.ToString()}";
+            var key = $"msg{response}";
             var msg = Properties.Resources.ResourceManager.GetString(key);
             switch (response)
             {
